@@ -1,5 +1,4 @@
 using BestHTTP;
-using GameLitJson;
 using SimpleJSON;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using BestHTTP;
 using DG.Tweening;
-using GameLitJson;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;

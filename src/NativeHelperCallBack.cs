@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using WellaZo;
 using SimpleJSON;
 using UnityEngine;
 

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using Spine.Unity;
 using DG.Tweening;
 using System.Text;
 using System.Security.Cryptography;
 using System;
-using Lean.Touch;
 using UnityEngine;
 using UnityEngine.UI;
 public class UtilsTools : MonoBehaviour

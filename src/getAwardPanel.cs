@@ -1,7 +1,5 @@
 using System;
-using Best.HTTP;
 using DG.Tweening;
-using TEngine;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -1,6 +1,4 @@
-using Best.HTTP;
 using DG.Tweening;
-using TEngine;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -530,7 +530,7 @@ public class invitePanel : MonoBehaviour
                         item.transform.GetChild(2).GetComponent<Text>().text = data[i]["tx_price"] + "元";
                         // States 3 and 4 both show as a failure. Any other value leaves the status
                         // cell with the text it has in the prefab.
-                        switch (data[i]["state"])
+                        switch ((string)data[i]["state"])
                         {
                             case "1":
                                 item.transform.GetChild(3).GetComponent<Text>().text = "审核中";

@@ -2,12 +2,10 @@ using System.Collections;
 using System.Collections.Generic;
 using BestHTTP;
 using DG.Tweening;
-using DG.Tweening.Plugins.Options;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 public class mainPanel : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using BestHTTP;
-using BestHTTP.WebSocket;
 using DG.Tweening;
 using SimpleJSON;
 using System.Collections.Generic;
