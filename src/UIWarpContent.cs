@@ -79,3 +79,27 @@ private UIWarpContent warpContent;
 		}
 	}
 }
+/// <summary>
+/// The scrolling list that UIWarpContentItem places itself in: rows stand one under another, each
+/// as high as its InfoList entry when differItem is on, else as high as the first entry.
+/// </summary>
+public class UIWarpContent : MonoBehaviour {
+	public delegate void OnInitializeItem(GameObject go, int dataIndex);
+	public OnInitializeItem onInitializeItem;
+	public bool differItem;
+	public System.Collections.Generic.List<ItemInfo> InfoList = new System.Collections.Generic.List<ItemInfo>();
+	public Vector3 getLocalPositionByIndex(int index)
+	{
+		float rowHeight = InfoList.Count > 0 ? InfoList[0].Height : 0;
+		float y = 0;
+		for (int i = 0; i < index; i++)
+		{
+			y -= differItem && i < InfoList.Count ? InfoList[i].Height : rowHeight;
+		}
+		if (index < 0)
+		{
+			y = -index * rowHeight;
+		}
+		return new Vector3(0, y, 0);
+	}
+}

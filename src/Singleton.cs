@@ -1,0 +1,19 @@
+/// <summary>
+/// Plain (non-Unity) lazy singleton: the instance is made on first access and kept.
+/// </summary>
+public class Singleton<T> where T : new()
+{
+	private static T _instance;
+
+	public static T Instance
+	{
+		get
+		{
+			if (_instance == null)
+			{
+				_instance = new T();
+			}
+			return _instance;
+		}
+	}
+}
