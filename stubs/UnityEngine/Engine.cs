@@ -136,6 +136,9 @@ namespace UnityEngine
             Resetting?.Invoke();
         }
 
+        /// <summary>The root objects: those kept by DontDestroyOnLoad, then the scene's.</summary>
+        public static GameObject[] Roots() { return AllRoots().ToArray(); }
+
         internal static List<GameObject> AllRoots()
         {
             var roots = new List<GameObject>(keptRoots);
