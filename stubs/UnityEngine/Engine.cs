@@ -84,18 +84,20 @@ namespace UnityEngine
             Time.time += deltaTime;
             Time.frameCount++;
 
-            int n = mainThread.Count;
-            for (int i = 0; i < n && mainThread.TryDequeue(out Action action); i++)
-                Safe(action);
-
-            List<MonoBehaviour> live = LiveBehaviours();
-            foreach (MonoBehaviour b in live)
+            // Start comes before the answers of the frame, as in Unity, where the HTTP library hands
+            // its answers over in the update phase, after the delayed Start calls.
+            foreach (MonoBehaviour b in LiveBehaviours())
                 if (!b.started && b.Runs)
                 {
                     b.started = true;
                     b.CallMessage("Start");
                 }
-            foreach (MonoBehaviour b in live)
+
+            int n = mainThread.Count;
+            for (int i = 0; i < n && mainThread.TryDequeue(out Action action); i++)
+                Safe(action);
+
+            foreach (MonoBehaviour b in LiveBehaviours())
                 if (b.started && b.Runs)
                     b.CallMessage("Update");
 
