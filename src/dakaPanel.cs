@@ -141,9 +141,9 @@ public class dakaPanel : MonoBehaviour
                     else
                     {
                         isUnlock = true;
-                        // is_today marks a reached milestone as already withdrawn, so it gets no
-                        // withdraw listener.
-                        if ((bool)data["list"][i]["is_today"])
+                        // is_today false marks a reached milestone as already withdrawn, so it
+                        // gets no withdraw listener.
+                        if (!(bool)data["list"][i]["is_today"])
                         {
                             isFinish = true;
                             go.transform.GetChild(0).GetComponent<Image>().sprite = statusSprite[2];

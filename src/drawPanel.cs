@@ -218,7 +218,7 @@ public class drawPanel : MonoBehaviour
         MonoSingleton<AudioManager>.Instance.PlayEffectAudio("draw");
         // Ten full turns back to zero plus 45 degrees per slot. For example, index 2 targets -3510
         // over 4.2 seconds, and the reset in OnClickDraw makes each spin start from 0.
-        awardTrans.DORotate(new Vector3(0, 0, -3600 + index * 45), 4.2f, RotateMode.Fast).SetEase(Ease.InOutCirc);
+        awardTrans.DORotate(new Vector3(0, 0, -3600 + index * 45), 4.2f, RotateMode.FastBeyond360).SetEase(Ease.InOutCirc);
         // The wait matches the tween length, so the award appears only after the wheel stops.
         yield return new WaitForSeconds(4.2f);
         isDrawing = false;

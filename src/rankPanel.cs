@@ -71,7 +71,7 @@ public class rankPanel : MonoBehaviour
 
     private void OnClickBtn1()
     {
-        MonoSingleton<AudioManager>.Instance.PlayBgAudio("click");
+        MonoSingleton<AudioManager>.Instance.PlayEffectAudio("click");
         todayTrans.parent.parent.gameObject.SetActive(true);
         yestodayTrans.parent.parent.gameObject.SetActive(false);
         lineImage.sprite = lineSprite[0];
@@ -83,7 +83,7 @@ public class rankPanel : MonoBehaviour
 
     private void OnClickBtn2()
     {
-        MonoSingleton<AudioManager>.Instance.PlayBgAudio("click");
+        MonoSingleton<AudioManager>.Instance.PlayEffectAudio("click");
         UtilsTools.SetDot("点击-排行榜-昨日榜单", "");
         todayTrans.parent.parent.gameObject.SetActive(false);
         yestodayTrans.parent.parent.gameObject.SetActive(true);
