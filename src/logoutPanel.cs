@@ -15,8 +15,8 @@ public class logoutPanel : MonoBehaviour
     private void OnClickSureBtn()
     {
         AudioManager.Instance.PlayEffectAudio("click");
-        ApplicationData.Instance.isLogin = 1;
-        ApplicationData.Instance.isFirstLogin = 1;
+        ApplicationData.Instance.isLogin = 0;
+        ApplicationData.Instance.isFirstLogin = 0;
         transform.parent.Find("minePanel").gameObject.SetActive(false);
         transform.parent.Find("gardenPanel").gameObject.SetActive(false);
         transform.parent.Find("mainPanel").gameObject.SetActive(false);

@@ -141,9 +141,9 @@ public class mainPanel : MonoBehaviour
             {
                 JSONNode result = JSON.Parse(responseText);
 
-                // An is_new value of 0 starts the first-time guide. Any other value marks the
+                // An is_new value of 1 starts the first-time guide. Any other value marks the
                 // guide as finished straight away, so hasFinishGuide ends up at 5 in both cases.
-                if (result["data"]["is_new"].AsInt == 0)
+                if (result["data"]["is_new"].AsInt == 1)
                 {
                     guideStartPanel.gameObject.SetActive(true);
                     // While the guide is open, the task list viewport's Button acts as the guide
