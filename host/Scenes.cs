@@ -75,7 +75,8 @@ namespace Host
             Text(m, "top/task/level");
             Child(m, "top/task/bag").GetComponent<Animation>();
             Text(Off(m, "top/task/bag/badge"), "count");
-            Button(m, "top/task/Scroll View/Viewport").enabled = false;
+            Button(m, "top/task/Scroll View").enabled = false;
+            Button(m, "top/task/Scroll View/Viewport");
             Child(m, "top/task/Scroll View/Viewport/Content");
             Transform redbag = Off(m, "redbag");
             redbag.GetComponent<Button>();

@@ -272,7 +272,7 @@ public class MainTests
             play.Tap("levelUpPanel1/close");
             Assert.True(play.Shown("guide/step5") && play.Log.ToString().Contains("Guide points at Viewport"));
 
-            // The viewport's own Button is off; the tap reaches the Scroll View's, which the guide enabled.
+            // The guide step is the Scroll View's Button, which the guide enabled.
             play.Tap("mainPanel/top/task/Scroll View");
             Assert.False(play.Shown("guide"));
             Assert.Equal(5, ApplicationData.Instance.hasFinishGuide);
