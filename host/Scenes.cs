@@ -150,6 +150,9 @@ namespace Host
             foreach (string sub in new[] { "inviteNumberPanel", "shifuPanel", "rulePanel", "shouyiPanel", "recordPanel", "invitePanel", "light/tudibaishi", "light/tusunbaishi" })
                 Off(inv, sub);
             Child(inv, "inviteNumberPanel/bg/InputField").GetComponent<InputField>();
+            Button submit = Button(inv, "inviteNumberPanel/bg/submit");
+            submit.enabled = false;
+            submit.GetComponent<Image>().sprite = invite.inviteNumberSureBtnSprite[0];
 
             Panel<reduceAllTimePanel>(root, "reduceAllTimePanel");
             var rank = Panel<rankPanel>(root, "rankPanel");

@@ -63,10 +63,10 @@ public class invitePanel : MonoBehaviour
     /// </summary>
     Color canClickColor = new Color(1, 1, 1, 1), unClickColor = new Color(1, 1, 1, 0.5f);
     /// <summary>
-    /// lasttype starts at "2", so the second tab counts as current at first and opening it directly
-    /// does not request the list.
+    /// lasttype starts at "3", a tab the panel is never opened on, so the first opening through
+    /// "1" or "2" requests its list.
     /// </summary>
-    private string lasttype = "2";
+    private string lasttype = "3";
     /// <summary>
     /// The selected team tab is shown in red bold, and the others in white with a normal weight.
     /// </summary>
@@ -562,15 +562,15 @@ public class invitePanel : MonoBehaviour
 
     private void OnClickLateRecord(int index)
     {
-        // Pages start at 1. The late button moves to a higher page number and the next button to a
-        // lower one, and each reloads through OnClickRecordBtn, which also updates curText.
-        curtextIndex++;
+        // Pages start at 1. The late button moves to the page before and the next button to the
+        // page after, and each reloads through OnClickRecordBtn, which also updates curText.
+        curtextIndex--;
         OnClickRecordBtn(curtextIndex);
     }
 
     private void OnClickNextRecord(int index)
     {
-        curtextIndex--;
+        curtextIndex++;
         OnClickRecordBtn(curtextIndex);
     }
 
