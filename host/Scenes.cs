@@ -176,6 +176,10 @@ namespace Host
             level.sprites1 = Sprites("level_line", 2);
             level.sprites2 = Sprites("level_dot", 2);
             level.sprites3 = Sprites("level_bag", 3);
+            // The level row prefab: its bouncing marker (2) and award (3) start hidden.
+            Transform levelItem = Resources.Load<GameObject>("Prefabs/Items/levelItem").transform;
+            levelItem.GetChild(2).gameObject.SetActive(false);
+            levelItem.GetChild(3).gameObject.SetActive(false);
             Panel<levelUpPanel>(root, "levelUpPanel");
             Panel<levelUpPanel>(root, "levelUpPanel1");
 

@@ -73,11 +73,11 @@ public class killBugPanel : MonoBehaviour
                     var json = SimpleJSON.JSON.Parse(responseText);
                     if (json["data"]["map"]["finish_sec"].AsInt > 0)
                     {
-                        gardenPanel.Instance.ChangeGardenStatus(gardenPanel.Instance.gardenTrans[gardenID], 4, -1, gardenID, flowerID);
+                        gardenPanel.Instance.ChangeGardenStatus(gardenPanel.Instance.gardenTrans[gardenID], 4, -1, gardenID, flowerID, true);
                     }
                     else
                     {
-                        gardenPanel.Instance.ChangeGardenStatus(gardenPanel.Instance.gardenTrans[gardenID], 7, -1, gardenID, flowerID);
+                        gardenPanel.Instance.ChangeGardenStatus(gardenPanel.Instance.gardenTrans[gardenID], 7, -1, gardenID, flowerID, true);
                     }
                     gameObject.SetActive(false);
                     NativeHelper.OnShowBanner(false);

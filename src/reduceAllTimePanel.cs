@@ -125,7 +125,7 @@ public class reduceAllTimePanel : MonoBehaviour
                             {
                                 gardenPanel.Instance.speedGardenList.Add(data["ids"][i]);
                             }
-                            MonoSingleton<EventManager>.Instance.Send("playSpeedAni", new object[] { node["message"] });
+                            MonoSingleton<EventManager>.Instance.Send("playSpeedAni", new object[] { (string)node["message"] });
                         }
                         else
                         {

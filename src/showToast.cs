@@ -11,7 +11,7 @@ public class showToast : MonoBehaviour
             return;
         }
         transform.GetChild(0).GetComponent<Text>().text = str;
-        transform.DOLocalMoveY(150, 8f).onComplete = () =>
+        transform.DOLocalMoveY(150, 0.8f).onComplete = () =>
         {
             transform.DOLocalMoveY(85, 0);
         };
