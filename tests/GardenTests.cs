@@ -404,7 +404,7 @@ public class GardenTests
     [Fact]
     public void DuringTheGuideALevelUpHarvestOpensTheGuidesLevelUpPanel()
     {
-        using (var play = Start(p => { p.Answer("huayuan/is_new", a => a["data"]["is_new"] = 0); p.Answer("huayuan/draw", a => a["code"] = 301); }))
+        using (var play = Start(p => { p.Answer("huayuan/is_new", a => a["data"]["is_new"] = 1); p.Answer("huayuan/draw", a => a["code"] = 301); }))
         {
             play.Tap("guideStart/guideStart/Button");
             play.Tap(G + "2/harvest");
