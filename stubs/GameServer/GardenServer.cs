@@ -178,14 +178,14 @@ namespace GameServer
 
         /// <summary>
         /// GET: the "code" query value. POST: the form field "data" (url-encoded or multipart, where a file
-        /// part is recorded by its name and size) or else the raw body. Each is deciphered when it is a cipher.
+        /// part is recorded by its name and size), or else the raw body, deciphered when it is a cipher.
         /// </summary>
         private static Dictionary<string, string> ReadParams(HttpListenerRequest request)
         {
             var result = new Dictionary<string, string>();
             string code = request.QueryString["code"];
             if (code != null)
-                AddParams(result, Uncipher(code));
+                AddParams(result, EncryptDecipherTool.Decipher(code));
             if (!request.HasEntityBody)
                 return result;
 
@@ -224,7 +224,7 @@ namespace GameServer
             {
                 string text = Encoding.UTF8.GetString(body);
                 string data = type.StartsWith("application/x-www-form-urlencoded") ? HttpUtility.ParseQueryString(text)["data"] : null;
-                AddParams(result, Uncipher(data ?? text));
+                AddParams(result, data != null ? Uncipher(data) : EncryptDecipherTool.Decipher(text));
             }
             return result;
         }
@@ -238,13 +238,11 @@ namespace GameServer
             return match.Groups[2].Success ? match.Groups[2].Value : match.Groups[1].Value.Trim();
         }
 
-        /// <summary>Deciphers text, or its URL-decoded form; text that is no cipher comes back as it is.</summary>
-        private static string Uncipher(string text)
+        /// <summary>The "data" field as the form delivers it: APIRequest URL-encoded the cipher before the
+        /// form carried it, so it is URL-decoded once more, then deciphered.</summary>
+        private static string Uncipher(string data)
         {
-            string plain = EncryptDecipherTool.Decipher(text);
-            if (plain == text)
-                plain = EncryptDecipherTool.Decipher(HttpUtility.UrlDecode(text));
-            return plain;
+            return EncryptDecipherTool.Decipher(HttpUtility.UrlDecode(data));
         }
 
         /// <summary>Adds the pairs of "?a=1&amp;b=2" (values are not encoded); other text goes under "body".</summary>
