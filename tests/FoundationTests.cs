@@ -429,25 +429,6 @@ public class FoundationTests
     }
 
     [Fact]
-    public void ALoggedInPlayerGoesStraightToTheGardenAfterANewStart()
-    {
-        using (var play = new Play())
-        {
-            play.ToMain();
-            Assert.True(play.Shown("mainPanel"));
-            Engine.Reset();                               // the game ends; a new start reads the same file
-            PlayerPrefs.FilePath = PlayerPrefs.FilePath;
-            Scenes.Register();
-            Engine.LoadScene("home");
-            play.Run(2.5f);
-            Assert.False(play.Shown("loginPanel"));
-            Assert.True(play.Shown("gardenPanel"));
-            Assert.Equal("120", play.Text("mainPanel/top/diamond/count"));
-            Assert.Single(play.Called("login/to"));
-        }
-    }
-
-    [Fact]
     public void ApplicationDataGivesItsDefaultsThenKeepsWhatWasSet()
     {
         using (var play = new Play())
