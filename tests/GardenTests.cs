@@ -19,8 +19,6 @@ public class GardenTests
         return play;
     }
 
-    static string Sprite(Play play, string path) => play.Find(path).GetComponent<Image>().sprite?.name;
-
     [Fact]
     public void MapDrawsEachPlotByItsStateAndALockedPlotTellsItsLevel()
     {
@@ -28,15 +26,15 @@ public class GardenTests
         {
             Assert.True(play.Shown(G + "0/flower") && play.Shown(G + "0/speed") && play.Shown(G + "0/time"));
             Assert.Equal("10", play.Text(G + "0/speed/cost"));
-            Assert.Equal("flower_big1", Sprite(play, G + "0/flower"));
+            Assert.Equal("flower_big1", play.Sprite(G + "0/flower"));
             Assert.True(play.Shown(G + "1/time"));
             Assert.False(play.Shown(G + "1/speed"));
             Assert.True(play.Shown(G + "2/harvest"));
             Assert.True(play.Shown(G + "3/bug"));
-            Assert.Equal("flower_bug4", Sprite(play, G + "3/flower"));
+            Assert.Equal("flower_bug4", play.Sprite(G + "3/flower"));
             Assert.True(play.Shown(G + "4/plant") && play.Shown(G + "5/plant"));
             Assert.True(play.Shown(G + "6/unlock"));
-            Assert.Equal("garden1", Sprite(play, G + "6/plot"));
+            Assert.Equal("garden1", play.Sprite(G + "6/plot"));
             Assert.True(play.Shown(G + "7/lock") && play.Shown(G + "8/lock"));
 
             play.Tap(G + "7/lock");
@@ -95,7 +93,7 @@ public class GardenTests
             Assert.Equal(new[] { "uid=1000&loc=5&c_id=2" }, play.Called("huayuan/put"));
             Assert.True(play.Shown(G + "5/plantFx"));
             play.Run(0.2f);
-            Assert.Equal("flower_big2", Sprite(play, G + "5/flower"));
+            Assert.Equal("flower_big2", play.Sprite(G + "5/flower"));
             Assert.True(play.Shown(G + "5/speed") && play.Shown(G + "5/time"));
             Assert.False(play.Shown(G + "0/speed"));
         }
@@ -168,13 +166,13 @@ public class GardenTests
         using (var play = Start())
         {
             play.Tap(G + "3/bug");
-            Assert.Equal("flower_bug4", Sprite(play, "killBugPanel/bg/bug"));
+            Assert.Equal("flower_bug4", play.Sprite("killBugPanel/bg/bug"));
             Assert.Equal("百合突然遭遇虫害停止生长了，快帮忙杀虫吧！", play.Text("killBugPanel/bg/des"));
             play.Tap("killBugPanel/bg/kill");
             Assert.Contains("type=5", Assert.Single(play.Called("video/in")));
             Assert.Equal(new[] { "uid=1000&loc=3" }, play.Called("huayuan/kill_bugs"));
             Assert.False(play.Shown("killBugPanel"));
-            Assert.Equal("flower_big4", Sprite(play, G + "3/flower"));
+            Assert.Equal("flower_big4", play.Sprite(G + "3/flower"));
             Assert.True(play.Shown(G + "3/harvest"));
             Assert.False(play.Shown(G + "3/bug"));
             Assert.Equal("百合已恢复生长，除虫辛苦了～", play.Text("DialogPanel/Text"));
@@ -190,7 +188,7 @@ public class GardenTests
             Assert.Equal(new[] { "uid=1000&loc=2" }, play.Called("huayuan/draw"));
             play.Run(0.4f);
             for (int i = 0; i < 4; i++)
-                Assert.Equal("flower_small3", Sprite(play, G + "2/win/" + i));
+                Assert.Equal("flower_small3", play.Sprite(G + "2/win/" + i));
             Assert.True(play.Shown(G + "2/win/3"));
             Assert.True(play.Shown(G + "2/plant"));
             Assert.False(play.Shown(G + "2/flower") || play.Shown(G + "2/harvest"));
@@ -226,7 +224,7 @@ public class GardenTests
             Assert.Single(play.Called("huayuan/aad_draw"));
             Assert.False(play.Shown("rabbitPanel"));
             Assert.Equal("x20", play.Text("getAwardPanel/Text"));
-            Assert.Equal("award1", Sprite(play, "getAwardPanel/diamond"));
+            Assert.Equal("award1", play.Sprite("getAwardPanel/diamond"));
 
             play.Answer("huayuan/user", a => a["data"]["xiaodongwu"] = 0);
             play.Tap("getAwardPanel/Button");
@@ -297,7 +295,7 @@ public class GardenTests
             Assert.Contains("type=6", Assert.Single(play.Called("video/in")));
             Assert.Single(play.Called("huayuan/draw_hy"));
             Assert.False(play.Shown("levelUpPanel"));
-            Assert.Equal("award2", Sprite(play, "getAwardPanel/diamond"));
+            Assert.Equal("award2", play.Sprite("getAwardPanel/diamond"));
             Assert.StartsWith("+0.3\n", play.Text("getAwardPanel/Text"));
 
             int users = play.Called("huayuan/user").Length;
@@ -326,7 +324,7 @@ public class GardenTests
             play.Tap(G + "0/speed");
             play.Run(0.4f);
             Assert.True(play.Shown(G + "0/bug"));
-            Assert.Equal("flower_bug1", Sprite(play, G + "0/flower"));
+            Assert.Equal("flower_bug1", play.Sprite(G + "0/flower"));
 
             play.Tap(G + "1/flower");
             play.Tap(G + "1/speed");
@@ -449,12 +447,12 @@ public class GardenTests
         {
             play.Run(1.5f);
             Assert.True(play.Shown(G + "1/bug"));
-            Assert.Equal("flower_bug1", Sprite(play, G + "1/flower"));
+            Assert.Equal("flower_bug1", play.Sprite(G + "1/flower"));
 
             play.Answer("huayuan/kill_bugs", a => a["data"]["map"]["finish_sec"] = 20);
             play.Tap(G + "3/bug");
             play.Tap("killBugPanel/bg/kill");
-            Assert.Equal("flower_big4", Sprite(play, G + "3/flower"));
+            Assert.Equal("flower_big4", play.Sprite(G + "3/flower"));
             Assert.True(play.Shown(G + "3/time"));
             Assert.False(play.Shown(G + "3/bug") || play.Shown(G + "3/harvest"));
         }

@@ -16,8 +16,6 @@ public class InviteTixianTests
         return play;
     }
 
-    static string Sprite(Play play, string path) => play.Find(path).GetComponent<Image>().sprite?.name;
-
     [Fact]
     public void InvitePanelShowsMasterDisciplesMoneyAndBubblesAndTheRulesOpenAndClose()
     {
@@ -28,16 +26,16 @@ public class InviteTixianTests
             Assert.Equal("1.25元", play.Text("invitePanel/light/mine/count"));
             Assert.Equal("徒弟（2人）", play.Text("invitePanel/light/tudi/count"));
             Assert.Equal("徒弟二", play.Text("invitePanel/light/tudi/1/name/Text"));
-            Assert.EndsWith("files/avatar.png", Sprite(play, "invitePanel/light/tudi/0/avatar"));
+            Assert.EndsWith("files/avatar.png", play.Sprite("invitePanel/light/tudi/0/avatar"));
             Assert.Equal("0.05元", play.Text("invitePanel/light/tudi/0/1001/Text"));
             Assert.Equal("0.02元", play.Text("invitePanel/light/tusun/0/1003/Text"));
             Assert.Equal("0.1元", play.Text("invitePanel/light/tudibaishi/0"));
             Assert.False(play.Shown("invitePanel/light/tudi/1/get"));
-            Assert.Equal("shifu1", Sprite(play, "invitePanel/shifu"));
+            Assert.Equal("shifu1", play.Sprite("invitePanel/shifu"));
 
             play.Tap("invitePanel/shifu");
             Assert.Equal("师傅", play.Text("invitePanel/shifuPanel/bg/name"));
-            Assert.EndsWith("files/avatar.png", Sprite(play, "invitePanel/shifuPanel/bg/avatar/avatar"));
+            Assert.EndsWith("files/avatar.png", play.Sprite("invitePanel/shifuPanel/bg/avatar/avatar"));
             play.Tap("invitePanel/shifuPanel/bg/sure");
             play.Tap("invitePanel/rule");
             Assert.True(play.Shown("invitePanel/rulePanel"));

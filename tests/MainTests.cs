@@ -1,6 +1,5 @@
 // Issue 4: start screen, login, main screen, mine, logout, help and the first-time guide, played
 // through the host's own scenes.
-using System.Text.RegularExpressions;
 using Host;
 using UnityEngine;
 using UnityEngine.UI;
@@ -17,9 +16,6 @@ public class MainTests
         Engine.LoadScene("home");
         play.Run(2.5f);
     }
-
-    static int Count(Play play, string text) => Regex.Matches(play.Log.ToString(), Regex.Escape(text)).Count;
-    static string Sprite(Play play, string path) => play.Find(path).GetComponent<Image>().sprite?.name;
 
     [Fact]
     public void StartScreenFillsItsBarOverTwoSecondsThenOpensMain()
@@ -62,8 +58,8 @@ public class MainTests
             play.Run(2.5f);
             foreach (string link in new[] { "tip/xieyi", "tip/yinsi", "xieyi", "yinsi" })
                 play.Tap("loginPanel/" + link);
-            Assert.Equal(2, Count(play, "OpenURL: http://api.garden-game.example/huayuan_unity/web/user?app="));
-            Assert.Equal(2, Count(play, "OpenURL: http://api.garden-game.example/huayuan_unity/web/app_privacy?app="));
+            Assert.Equal(2, play.Count("OpenURL: http://api.garden-game.example/huayuan_unity/web/user?app="));
+            Assert.Equal(2, play.Count("OpenURL: http://api.garden-game.example/huayuan_unity/web/app_privacy?app="));
 
             play.Tap("loginPanel/tip/disagree");
             Assert.True(Engine.QuitRequested);
@@ -135,7 +131,7 @@ public class MainTests
             Assert.Equal("1/3", play.Text("mainPanel/signBtn/Image/Text"));
             Assert.Equal("3", play.Text("mainPanel/wheelBtn/Image/Text"));
             Assert.Equal("3级花园", play.Text("mainPanel/top/diamond/avatar/Image/lv"));
-            Assert.EndsWith("/files/avatar.png", Sprite(play, "mainPanel/top/diamond/avatar/avatar"));
+            Assert.EndsWith("/files/avatar.png", play.Sprite("mainPanel/top/diamond/avatar/avatar"));
             Assert.True(play.Shown("gardenPanel/rabbit/2/Image"));
             Assert.False(play.Shown("rankRedBagPanel"));
             Assert.False(play.Shown("mainPanel/redbag"));
@@ -312,18 +308,18 @@ public class MainTests
             Assert.Equal("ABC123", GUIUtility.systemCopyBuffer);
             Assert.Equal("已复制ID", play.Text("DialogPanel/Text"));
             play.Tap("minePanel/bg/music/music");
-            Assert.Equal("voice1", Sprite(play, "minePanel/bg/music/music"));
+            Assert.Equal("voice1", play.Sprite("minePanel/bg/music/music"));
             Assert.Equal(0f, AudioManager.Instance.bgAudioSources.volume);
             play.Tap("minePanel/bg/music/music");
-            Assert.Equal("voice2", Sprite(play, "minePanel/bg/music/music"));
+            Assert.Equal("voice2", play.Sprite("minePanel/bg/music/music"));
             Assert.Equal(1f, AudioManager.Instance.bgAudioSources.volume);
 
             play.Tap("minePanel/bg/xieyi");
             play.Tap("minePanel/bg/yinsi");
-            Assert.Equal(1, Count(play, "OpenURL: http://api.example/huayuan_unity/web/user?app="));
-            Assert.Equal(1, Count(play, "OpenURL: http://api.example/huayuan_unity/web/app_privacy?app="));
+            Assert.Equal(1, play.Count("OpenURL: http://api.example/huayuan_unity/web/user?app="));
+            Assert.Equal(1, play.Count("OpenURL: http://api.example/huayuan_unity/web/app_privacy?app="));
             play.Tap("minePanel/bg/invite/invite");
-            Assert.Equal(1, Count(play, "[native] OnWechatShare(https://garden.example/share?code=ABC123, 一起来种花赚钱吧"));
+            Assert.Equal(1, play.Count("[native] OnWechatShare(https://garden.example/share?code=ABC123, 一起来种花赚钱吧"));
 
             // Device info: eleven quick taps; a pause of over a second starts the count again.
             for (int i = 0; i < 5; i++)
@@ -331,9 +327,9 @@ public class MainTests
             play.Run(1.5f);
             for (int i = 0; i < 10; i++)
                 play.Tap("minePanel/bg/deviceInfo");
-            Assert.Equal(0, Count(play, "[native] OnGetDeviceInfo()"));
+            Assert.Equal(0, play.Count("[native] OnGetDeviceInfo()"));
             play.Tap("minePanel/bg/deviceInfo");
-            Assert.Equal(1, Count(play, "[native] OnGetDeviceInfo()"));
+            Assert.Equal(1, play.Count("[native] OnGetDeviceInfo()"));
 
             play.Tap("minePanel/bg/tixian/tixian");
             Assert.True(play.Shown("tixianPanel"));

@@ -77,6 +77,9 @@ public sealed class Play : IDisposable
 
     public GameObject Find(string path) => Player.Find(path) ?? throw new Exception("no object " + path);
     public string Text(string path) => Find(path).GetComponent<UnityEngine.UI.Text>().text;
+    public string Sprite(string path) => Find(path).GetComponent<UnityEngine.UI.Image>().sprite?.name;
+    /// <summary>How many times a text was printed.</summary>
+    public int Count(string text) => Log.ToString().Split(text).Length - 1;
     public bool Shown(string path) => Player.Find(path)?.activeInHierarchy == true;
     public string[] Called(string path) => Server.Requests.Where(r => r.Path == path).Select(r => string.Join("&", r.Params.Select(p => p.Key + "=" + p.Value))).ToArray();
 

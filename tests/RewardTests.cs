@@ -25,7 +25,6 @@ public class RewardTests
     static string RowText(Play play, string list, int row, string child) =>
         play.Find(list).transform.GetChild(row).Find(child).GetComponent<Text>().text;
 
-    static int Count(Play play, string text) => play.Log.ToString().Split(text).Length - 1;
 
     [Fact]
     public void CheckInShowsTheMilestonesAndWithdrawsTheReachedOne()
@@ -229,13 +228,13 @@ public class RewardTests
             Assert.Equal("12", play.Text("rankPanel/today/rankTrans/mine/0"));
             Assert.Equal("当前余额 <size=60>1.50</size>元", play.Text("rankPanel/today/tixianTrans/count"));
 
-            int clicks = Count(play, "one shot click");
+            int clicks = play.Count("one shot click");
             play.Tap("rankPanel/today/rankTrans/btn2");
-            Assert.Equal(clicks + 1, Count(play, "one shot click"));
+            Assert.Equal(clicks + 1, play.Count("one shot click"));
             Assert.False(play.Shown("rankPanel/today/rankTrans/Scroll View"));
             Assert.Equal("花园玩家", RowText(play, "rankPanel/today/rankTrans/Scroll View1/Viewport/Content", 2, "1"));
             play.Tap("rankPanel/today/rankTrans/btn1");
-            Assert.Equal(clicks + 2, Count(play, "one shot click"));
+            Assert.Equal(clicks + 2, play.Count("one shot click"));
             Assert.True(play.Shown("rankPanel/today/rankTrans/Scroll View"));
 
             play.Tap("rankPanel/today/rule");
