@@ -120,22 +120,11 @@ namespace DG.Tweening
             return tween;
         }
 
-        public static int Kill(object targetOrId, bool complete = false)
+        public static int Kill(object targetOrId)
         {
-            int n = 0;
-            foreach (Tween t in tweens.ToArray())
-                if (Equals(t.target, targetOrId) && !t.killed)
-                {
-                    t.killed = true;
-                    n++;
-                    if (complete)
-                    {
-                        t.Apply(1, t.duration);
-                        Complete(t);
-                    }
-                }
-            tweens.RemoveAll(t => t.killed);
-            return n;
+            // Marked too, so a frame already going through its tweens skips them.
+            tweens.ForEach(t => t.killed |= Equals(t.target, targetOrId));
+            return tweens.RemoveAll(t => t.killed);
         }
 
         static void Update(float dt)

@@ -43,19 +43,10 @@ namespace UnityEngine
 
         public void Call(string methodName, params object[] args) { AndroidBridge.Call(javaName, methodName, args); }
 
-        public ReturnType Call<ReturnType>(string methodName, params object[] args)
+        /// <summary>A static field holding a Java object (e.g. UnityPlayer.currentActivity).</summary>
+        public FieldType GetStatic<FieldType>(string fieldName) where FieldType : AndroidJavaObject
         {
-            object r = AndroidBridge.Call(javaName, methodName, args);
-            return r is ReturnType t ? t : default(ReturnType);
-        }
-
-        public void CallStatic(string methodName, params object[] args) { Call(methodName, args); }
-
-        public FieldType GetStatic<FieldType>(string fieldName)
-        {
-            if (typeof(FieldType) == typeof(AndroidJavaObject))
-                return (FieldType)(object)new AndroidJavaObject(javaName + "." + fieldName);
-            return Call<FieldType>("get:" + fieldName);
+            return (FieldType)new AndroidJavaObject(javaName + "." + fieldName);
         }
 
         public void Dispose() { }

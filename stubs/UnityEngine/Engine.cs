@@ -47,7 +47,7 @@ namespace UnityEngine
             posted.Set();
         }
 
-        public static int InFlight { get { return Volatile.Read(ref inFlight); } }
+        static int InFlight { get { return Volatile.Read(ref inFlight); } }
 
         public static void RegisterScene(string name, Action build) { scenes[name] = build; }
 
@@ -69,7 +69,7 @@ namespace UnityEngine
         }
 
         /// <summary>Waits (real time) until background work has ended or something was posted.</summary>
-        public static void WaitForWork(int milliseconds)
+        static void WaitForWork(int milliseconds)
         {
             DateTime end = DateTime.UtcNow.AddMilliseconds(milliseconds);
             while (InFlight > 0 && DateTime.UtcNow < end)

@@ -83,7 +83,6 @@ namespace UnityEngine
             return copy.GetComponent(original.GetType()) as T;
         }
 
-        public static T Instantiate<T>(T original) where T : Object { return Instantiate(original, null); }
 
         internal Object CloneObject() { return (Object)MemberwiseClone(); }
     }
@@ -657,11 +656,6 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta = new Vector2(100, 100);
-        public Vector2 anchoredPosition
-        {
-            get { return localPosition; }
-            set { localPosition = value; }
-        }
 
         internal override void CopyTo(Transform t)
         {

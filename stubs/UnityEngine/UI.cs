@@ -148,22 +148,12 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        public float minValue = 0, maxValue = 1;
         float current;
-        public Slider.SliderEvent onValueChanged = new SliderEvent();
-        public class SliderEvent : UnityEvent<float> { }
 
         public float value
         {
             get { return current; }
-            set
-            {
-                float v = value < minValue ? minValue : value > maxValue ? maxValue : value;
-                if (v == current)
-                    return;
-                current = v;
-                onValueChanged.Invoke(v);
-            }
+            set { current = value < 0 ? 0 : value > 1 ? 1 : value; }
         }
     }
 
@@ -192,6 +182,5 @@ namespace UnityEngine.UI
     public class CanvasScaler : MonoBehaviour
     {
         public float matchWidthOrHeight;
-        public Vector2 referenceResolution = new Vector2(800, 600);
     }
 }
