@@ -12,7 +12,8 @@ namespace Host
     public static class Player
     {
         /// <summary>The object at a path such as "mainPanel/top/diamond/count"; the first part names
-        /// a root object or a child of one. Nothing comes into being here.</summary>
+        /// a root object or a child of one, and "levelItem(Clone)#2" picks the second child of that
+        /// name. Nothing comes into being here.</summary>
         public static GameObject Find(string path)
         {
             string[] parts = path.Trim('/').Split('/');
@@ -30,10 +31,17 @@ namespace Host
             return null;
         }
 
+        /// <summary>The child of that name; "name#N" is the N-th child of that name, counting from 1.</summary>
         static Transform Child(Transform parent, string name)
         {
+            int n = 1, hash = name.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out int nth))
+            {
+                n = nth;
+                name = name.Substring(0, hash);
+            }
             for (int i = 0; i < parent.childCount; i++)
-                if (parent.GetChild(i).name == name)
+                if (parent.GetChild(i).name == name && --n == 0)
                     return parent.GetChild(i);
             return null;
         }

@@ -51,13 +51,18 @@ namespace Host
             var clock = Stopwatch.StartNew();
             double last = 0;
             bool quit = false;
+            // One typed command a frame, in the frame's input phase: after the Start calls, so a tap
+            // reaches the listeners that Start adds, as Unity's input does.
+            Engine.InputUpdate += () =>
+            {
+                if (!quit && commands.TryDequeue(out string line))
+                    quit = Execute(line);
+            };
             while (!quit && !Engine.QuitRequested)
             {
                 double now = clock.Elapsed.TotalSeconds;
                 Engine.Frame((float)(now - last));
                 last = now;
-                while (commands.TryDequeue(out string line))
-                    quit |= Execute(line);
                 Thread.Sleep(Math.Max(0, (int)((last + 1.0 / 60 - clock.Elapsed.TotalSeconds) * 1000)));
             }
             server?.Dispose();

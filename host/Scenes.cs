@@ -104,7 +104,7 @@ namespace Host
                 Child(root, "seedPanel/bg/seedgrid").GetChild(0).GetComponent<Image>(),
                 garden.gardenTrans[0].GetChild(5).GetComponent<Image>(),
                 garden.gardenTrans[0].GetChild(7).GetComponent<Image>(),
-                Child(m, "top/task/Scroll View/Viewport").GetComponent<Image>(),
+                Child(m, "top/task/Scroll View").GetComponent<Image>(),
             };
 
             Panel<storePanel>(root, "storePanel");

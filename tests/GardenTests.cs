@@ -276,9 +276,9 @@ public class GardenTests
             Assert.False(rows.GetChild(2).GetChild(2).gameObject.activeSelf);
             Assert.Equal("¥0.5", rows.GetChild(2).GetChild(3).GetComponent<Text>().text);
 
-            play.Tap(levels + "/levelItem(Clone)");
-            Assert.Equal("1级", play.Text("levelUpPanel/bg/cur"));
-            Assert.Equal("+0.1", play.Text("levelUpPanel/bg/countbg/count"));
+            play.Tap(levels + "/levelItem(Clone)#2");
+            Assert.Equal("2级", play.Text("levelUpPanel/bg/cur"));
+            Assert.Equal("+0.3", play.Text("levelUpPanel/bg/countbg/count"));
         }
     }
 

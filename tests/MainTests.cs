@@ -266,7 +266,7 @@ public class MainTests
             play.Tap("gardenPanel/garden/0/harvest");
             Assert.False(play.Shown("guide"));
             play.Tap("levelUpPanel1/close");
-            Assert.True(play.Shown("guide/step5") && play.Log.ToString().Contains("Guide points at Viewport"));
+            Assert.True(play.Shown("guide/step5") && play.Log.ToString().Contains("Guide points at Scroll View"));
 
             // The guide step is the Scroll View's Button, which the guide enabled.
             play.Tap("mainPanel/top/task/Scroll View");

@@ -30,6 +30,8 @@ namespace UnityEngine
         public static bool QuitRequested { get; internal set; }
         /// <summary>The tween phase of a frame (DOTween hooks in here).</summary>
         public static event Action<float> TweenUpdate;
+        /// <summary>The input phase of a frame, after its Start calls and before its Updates (the host's typed taps).</summary>
+        public static event Action InputUpdate;
         /// <summary>Raised by Reset so that other stand-ins drop their state too.</summary>
         public static event Action Resetting;
 
@@ -85,13 +87,20 @@ namespace UnityEngine
             Time.frameCount++;
 
             // Start comes before the answers of the frame, as in Unity, where the HTTP library hands
-            // its answers over in the update phase, after the delayed Start calls.
-            foreach (MonoBehaviour b in LiveBehaviours())
-                if (!b.started && b.Runs)
-                {
-                    b.started = true;
-                    b.CallMessage("Start");
-                }
+            // its answers over in the update phase, after the delayed Start calls; a script that a
+            // Start turns on starts in the same pass.
+            for (bool pending = true; pending; )
+            {
+                pending = false;
+                foreach (MonoBehaviour b in LiveBehaviours())
+                    if (!b.started && b.Runs)
+                    {
+                        b.started = pending = true;
+                        b.CallMessage("Start");
+                    }
+            }
+
+            InputUpdate?.Invoke();
 
             int n = mainThread.Count;
             for (int i = 0; i < n && mainThread.TryDequeue(out Action action); i++)
