@@ -310,10 +310,12 @@ public class APIRequest
             text = request.State.ToString();
         }
 
-        // An empty body returns before the callback, so the caller is never told the request
-        // ended.
+        // An empty body skips the deciphering but still reaches the callback, so the caller
+        // learns the request ended.
         if (string.IsNullOrEmpty(text))
         {
+             if (this.onResponseCallback != null)
+                 this.onResponseCallback.Invoke(this, isSuccess, text);
              return;
         }
         text = HttpUtility.UrlDecode(text);
@@ -388,6 +390,9 @@ public class APIRequest
     public void DownloadFile(string url, string savePath, APIDownloadProgressCallback progressCallback, APIDownloadCompleteCallback completeCallback, bool forceDownload = false)
     {
         downloadSavePath = savePath;
+        donwloadedLength = 0;
+        downloadProgress = 0.0f;
+        downloadContentLength = -1;
         onDownloadProgressCallback = progressCallback;
         onDownloadCompleteCallback = completeCallback;
 
@@ -395,8 +400,8 @@ public class APIRequest
         {
             url = _baseURL + url;
         }
-        // An existing .tmp file is deleted and downloaded again because the writer only appends to
-        // it.
+        // An existing .tmp file, or any existing file on a forced download, is deleted and
+        // downloaded again because the writer only appends to it.
         if (!forceDownload && File.Exists(savePath))
         {
             Debug.Log("DownloadFile exists " + savePath);
@@ -423,6 +428,10 @@ public class APIRequest
                 return;
             }
         }
+        else if (File.Exists(savePath))
+        {
+            File.Delete(savePath);
+        }
 
 
         request = new HTTPRequest(new Uri(url), OnDownloadingCallback);
@@ -439,7 +448,7 @@ public class APIRequest
         if (request.State == HTTPRequestStates.Processing)
         {
             #region Content length
-            // Read once per instance; -1 means the header has not been seen yet.
+            // Read once per download; -1 means the header has not been seen yet.
             if (downloadContentLength == -1)
             {
                 string contentLengthValue = response.GetFirstHeaderValue("content-length");
@@ -453,15 +462,16 @@ public class APIRequest
 
             ProcessFragments(response.GetStreamedFragments());
 
-            // Without Content-Length this divides by -1 and gives a negative progress value.
-            downloadProgress = (float)donwloadedLength / downloadContentLength;
+            // Without Content-Length the progress stays 0 until the download completes.
+            if (downloadContentLength > 0)
+                downloadProgress = (float)donwloadedLength / downloadContentLength;
 
             if (onDownloadProgressCallback != null)
                 onDownloadProgressCallback.Invoke(this, downloadProgress);
         }
         else if (request.State == HTTPRequestStates.Finished)
         {
-            // A finished but unsuccessful response calls neither callback.
+            // A finished but unsuccessful response is reported as a failure with its status code.
             if (response.IsSuccess == true)
             {
                 ProcessFragments(response.GetStreamedFragments());
@@ -481,6 +491,11 @@ public class APIRequest
                         onDownloadCompleteCallback.Invoke(this, false, response.StatusCode, "Finished but Is not StreamingFinished");
 
                 }
+            }
+            else
+            {
+                if (onDownloadCompleteCallback != null)
+                    onDownloadCompleteCallback.Invoke(this, false, response.StatusCode, "Finished but Is not Success");
             }
 
         }

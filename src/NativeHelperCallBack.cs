@@ -177,7 +177,7 @@ public class NativeHelperCallBack : MonoSingleton<NativeHelperCallBack>
 				JSONNode jSONNode = JSON.Parse(responseText)["data"];
 				// A zero uid means login failed; otherwise the stored UID is replaced before
 				// listeners run and device info is reported.
-				if (jSONNode["uid"] != 0)
+				if (jSONNode["uid"].AsInt != 0)
 				{
 					int num = jSONNode["uid"];
 					Singleton<ApplicationData>.Instance.UID = num.ToString();

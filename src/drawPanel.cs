@@ -160,6 +160,7 @@ public class drawPanel : MonoBehaviour
             else
             {
                 Debug.LogError("APIRquest Error");
+                isDrawing = false;
             }
         });
     }
@@ -207,6 +208,7 @@ public class drawPanel : MonoBehaviour
                 else
                 {
                     Debug.LogError("APIRquest Error");
+                    isDrawing = false;
                 }
             });
             

@@ -513,18 +513,22 @@ public class gardenPanel : MonoBehaviour
             int curSelect = curSelectGardenID;
             // This undoes status 5 on the previously selected plot: it hides the speed-up button
             // and rewires the image and flower back to OnClickFlower, matching status 4. It does
-            // not call ChangeGardenStatus, so that plot's countdown (child 8) keeps running.
-            gardenTrans[curSelectGardenID].GetChild(5).gameObject.gameObject.SetActive(false);
-            gardenTrans[curSelectGardenID].GetChild(0).GetComponent<Button>().onClick.RemoveAllListeners();
-            gardenTrans[curSelectGardenID].GetChild(0).GetComponent<Button>().onClick.AddListener(() =>
+            // not call ChangeGardenStatus, so that plot's countdown (child 8) keeps running. A plot
+            // whose countdown is gone (ripe, buggy or empty) keeps its own listeners.
+            if (gardenTrans[curSelectGardenID].GetChild(8).gameObject.activeSelf)
             {
-                OnClickFlower(curSelect);
-            });
-            gardenTrans[curSelectGardenID].GetChild(4).GetComponent<Button>().onClick.RemoveAllListeners();
-            gardenTrans[curSelectGardenID].GetChild(4).GetComponent<Button>().onClick.AddListener(() =>
-            {
-                OnClickFlower(curSelect);
-            });
+                gardenTrans[curSelectGardenID].GetChild(5).gameObject.gameObject.SetActive(false);
+                gardenTrans[curSelectGardenID].GetChild(0).GetComponent<Button>().onClick.RemoveAllListeners();
+                gardenTrans[curSelectGardenID].GetChild(0).GetComponent<Button>().onClick.AddListener(() =>
+                {
+                    OnClickFlower(curSelect);
+                });
+                gardenTrans[curSelectGardenID].GetChild(4).GetComponent<Button>().onClick.RemoveAllListeners();
+                gardenTrans[curSelectGardenID].GetChild(4).GetComponent<Button>().onClick.AddListener(() =>
+                {
+                    OnClickFlower(curSelect);
+                });
+            }
             curSelectGardenID = gardenID;
             // ChangeGardenStatus is called with isNew false, so child 4 keeps the sprite it
             // already has. The flower is not redrawn here.
@@ -645,6 +649,7 @@ public class gardenPanel : MonoBehaviour
                 JSONNode data = jsonData["data"];
                 if (jsonData["code"].AsInt == 300)
                 {
+                    MonoSingleton<DialogPanel>.Instance.showDialog((string)jsonData["message"]);
                 }
                 else if (jsonData["code"].AsInt == 302)
                 {

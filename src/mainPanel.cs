@@ -55,7 +55,7 @@ public class mainPanel : MonoBehaviour
     int diamondGetCount;
     float redbagCD = 100;
     float diamondTime = 100;
-    bool canDiamondClick = true;
+    bool canDiamondClick = false;
     bool isDiamondShow;
 
     private void Awake()
@@ -327,7 +327,7 @@ public class mainPanel : MonoBehaviour
                 }
                 else
                 {
-                    bagBtn.transform.localRotation = new Quaternion(0, 0, 0, 0);
+                    bagBtn.transform.localRotation = Quaternion.identity;
                     bagBtn.transform.GetComponent<Animation>().Stop();
                     bagBtn.transform.GetChild(0).gameObject.SetActive(false);
                 }
@@ -406,7 +406,7 @@ public class mainPanel : MonoBehaviour
         UtilsTools.SetDot("点击-首页-钻石", "");
 
         // The button is locked before the request goes out so a second tap cannot send a duplicate
-        // claim. It is unlocked only when ShowDiamond runs again.
+        // claim. It is unlocked when ShowDiamond runs again, or when the claim fails.
         canDiamondClick = false;
         MonoSingleton<AudioManager>.Instance.PlayEffectAudio("get");
         Dictionary<string, string> param = new Dictionary<string, string>();
@@ -425,6 +425,7 @@ public class mainPanel : MonoBehaviour
             else
             {
                 Debug.LogError("APIRquest Error");
+                canDiamondClick = true;
             }
         });
     }
@@ -754,6 +755,10 @@ public class mainPanel : MonoBehaviour
                         tixianTip6Panel.Instance.count = data1["count"];
                         tixianTip6Panel.Instance.init();
                     }
+                }
+                else
+                {
+                    Debug.LogError("APIRquest Error");
                 }
             });
         };

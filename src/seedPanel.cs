@@ -175,6 +175,7 @@ public class seedPanel : MonoBehaviour
                 else
                 {
                     Debug.LogError("APIRquest Error");
+                    canSeed = true;
                 }
             }
         );

@@ -199,7 +199,7 @@ public class tixianPanel : MonoBehaviour
                 }
 
                 // Collects only toggles still enabled, so claimed options cannot be auto-selected.
-                // If every option is claimed, toggles[0] below throws.
+                // If every option is claimed, or the panel is hidden, none is selected.
                 for (int i = 0; i < 8; i++)
                 {
                     if (Trans1[i].GetComponent<Toggle>().isActiveAndEnabled)
@@ -227,12 +227,12 @@ public class tixianPanel : MonoBehaviour
                 print(isSelected);
                 // The default picks the first available option. Setting isOn fires OnVauleChange,
                 // which refreshes tips and slider and reassigns tixianID.
-                if (!isSelected)
+                if (!isSelected && toggles.Count > 0)
                 {
                     tixianID = toggles[0].transform.GetChild(2).name;
                     toggles[0].GetComponent<Toggle>().isOn = true;
                 }
-                else
+                else if (isSelected)
                 {
                     tixianID = id;
                     // The preselected id is only searched among check-in options. If no match is

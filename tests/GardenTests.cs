@@ -89,6 +89,7 @@ public class GardenTests
             Assert.Equal("今日薰衣草种植次数已用完，选择其他种子吧～", play.Text("DialogPanel/Text"));
             Assert.Empty(play.Called("huayuan/put"));
 
+            play.Offline(() => play.Tap("seedPanel/bg/seedgrid/2"));   // the network drops: tried again
             play.Tap("seedPanel/bg/seedgrid/2");
             Assert.Equal(new[] { "uid=1000&loc=5&c_id=2" }, play.Called("huayuan/put"));
             Assert.True(play.Shown(G + "5/plantFx"));
@@ -132,6 +133,10 @@ public class GardenTests
             Assert.Equal("加速成功", play.Text(G + "0/toast/Text"));
             Assert.True(play.Shown(G + "0/harvest"));
             Assert.False(play.Shown(G + "0/speed") || play.Shown(G + "0/time"));
+            // Choosing another growing plot leaves the ripe one to harvest.
+            play.Tap(G + "1/flower");
+            play.Tap(G + "0/plot");
+            Assert.Equal(new[] { "uid=1000&loc=0" }, play.Called("huayuan/draw"));
             // The toast rises for as long as it shows (0.8 s), then is back in place.
             play.Run(1);
             Assert.Equal(85, play.Find(G + "0/toast").transform.localPosition.y, 1);

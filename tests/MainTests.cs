@@ -200,6 +200,10 @@ public class MainTests
             play.Run(5);
             Assert.True(play.Shown("mainPanel/diamond"));
             int refreshes = play.Called("huayuan/user").Length;
+            Assert.False(play.Shown("mainPanel/diamond/idle"));   // still appearing: a tap is not taken
+            Player.Tap("mainPanel/diamond");
+            play.Run(1.5f);
+            Assert.Empty(play.Called("huayuan/draw_fb"));
 
             Assert.StartsWith("tapped", Player.Tap("mainPanel/diamond"));
             Player.Tap("mainPanel/diamond");
